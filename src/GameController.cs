@@ -81,6 +81,9 @@ public class GameController : MonoBehaviour {
 
 	public Light mainLight;
 
+	// One material for each ball in the store.
+	public Material[] ballMaterials;
+
 	private Vector3 cameraStartPosition = new Vector3 (0.3f, 2.157f, -4f);
 
 	private float verticalShiftCounter = 0.0f;
@@ -514,6 +517,20 @@ public class GameController : MonoBehaviour {
 		// All player rigidbody constraints are released so the parts fall apart.
 		foreach (Rigidbody rb in player.GetComponentsInChildren<Rigidbody>()) {
 			rb.constraints=RigidbodyConstraints.None;
+		}
+	}
+
+	public void SetState(GameState state){
+		gameState = state;
+	}
+
+	/// <summary>
+	/// The lights take the material of the ball saved under "ball" and keep their colours.
+	/// </summary>
+	public void ChangeBall(){
+		foreach (PlayerLight light in player.lights) {
+			light.GetComponent<Renderer> ().material = ballMaterials [PlayerPrefs.GetInt ("ball", 0)];
+			light.GetComponent<Renderer> ().material.color = colorSet [light.colorID];
 		}
 	}
 

@@ -23,11 +23,10 @@ public class PlayerLight : MonoBehaviour {
 		if(other.gameObject.tag == "Block"){
 			Block block = other.gameObject.GetComponent<Block>();
 			// Only blocks not yet activated count. A matching block glows and scores, and a
-			// left-moving block resets the pitch instead of raising it. A non-matching one ends
-			// the game.
+			// flat block resets the pitch instead of raising it. A non-matching one ends the game.
 			if(block.colorID == colorID && !block.isActivated){
 				block.GetComponent<Block>().SetGlowEnabled(true);
-				if(block.GetComponent<Block>().direction == Enums.Direction.Left){
+				if(block.GetComponent<Block>().direction == Block.Direction.Linear){
 					gameController.ResetPitch();
 				} else {
 					gameController.IncreasePitch();

@@ -119,7 +119,7 @@ namespace ZigZag
 			// change ball
 			gameController.ChangeBall ();
 			// delayed call show menu
-			LeanTween.delayedCall (time / 2, () => { gameController.mainMenu.Show (); });
+			LeanTween.delayedCall (time / 2, () => { gameController.ShowMainMenu (); });
 			// hide
 			Hide ();
 			// click!
