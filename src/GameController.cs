@@ -83,6 +83,7 @@ public class GameController : MonoBehaviour {
 
 	// One material for each ball in the store.
 	public Material[] ballMaterials;
+	public ZigZag.StoreMenu storeMenu;
 
 	private Vector3 cameraStartPosition = new Vector3 (0.3f, 2.157f, -4f);
 
@@ -107,6 +108,7 @@ public class GameController : MonoBehaviour {
 		ShowMainMenu ();
 
 		player = FindObjectOfType<PlayerController>();
+		ChangeBall ();
 		currentBlock=startBlock;
 		// Integer Random.Range excludes 5, so all five directions can be picked.
 		direction = (Block.Direction)UnityEngine.Random.Range (0, 5);
@@ -201,6 +203,14 @@ public class GameController : MonoBehaviour {
 			ShowIngameMenu ();
 			gameState = GameState.Playing;
 		}
+	}
+
+	public void StoreButtonClickEvent(){
+		soundManager.PlaySound (soundManager.clickSound);
+		HideMainMenu ();
+		gameState = GameState.Store;
+		storeMenu.gameObject.SetActive (true);
+		storeMenu.Show ();
 	}
 
 	public void SoundButtonClickEvent(){
@@ -462,6 +472,8 @@ public class GameController : MonoBehaviour {
 		if (score > PlayerPrefs.GetInt ("highscore", 0)) {
 			PlayerPrefs.SetInt ("highscore", score);
 		}
+		// Each point of the run is a diamond to spend in the store.
+		PlayerPrefs.SetInt ("diamonds", PlayerPrefs.GetInt ("diamonds", 0) + score);
 
 		StartCoroutine (ExplodePlayer (explode));
 
