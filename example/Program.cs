@@ -75,6 +75,7 @@ public static class Program
 			light.transform.parent = player.transform;
 			light.transform.localPosition = spots[i];
 			light.transform.localScale = Vector3.one * 0.3f;
+			light.GetComponent<Renderer>().material.color = game.colorSet[i];
 			light.gameObject.AddComponent<Rigidbody>();
 			LensFlare flare = Make<LensFlare>("Flare", light.transform);
 			flare.color = game.colorSet[i];
