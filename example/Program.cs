@@ -253,10 +253,10 @@ public static class Program
 			+ $" | energy {game.energyBar.fillAmount:0.00} | {lights[0].GetComponent<Renderer>().material.name} {colors} speed {lights[0].GetComponent<Rigidbody>().velocity.magnitude:0.00}"
 			+ $" | next {ColorName(game, NextBlock(game).GetComponent<Renderer>())} | camera {Camera.main.transform.position}"
 			+ $" | sound {game.soundButton.transform.Find("Image").GetComponent<Image>().sprite.name} | highscore {PlayerPrefs.GetInt("highscore", 0)} diamonds {PlayerPrefs.GetInt("diamonds", 0)}"
-			+ (store.gameObject.activeInHierarchy ? $" | store {store.diamondsLabel.text}: {string.Join(" ", store.ballButtons.Select(Ball))}" : ""), @"\s*\n", " ");
+			+ (store.gameObject.activeInHierarchy ? $" | store {store.diamondsLabel.text}: {string.Join(" ", store.ballButtons.Select((b, i) => Ball(store, b, i)))}" : ""), @"\s*\n", " ");
 	}
 
 	/// <summary>A store ball: * where selected, and its lock while it is not bought.</summary>
-	static string Ball(Button button, int i) => "ball" + i + (button.image.color.Equals(UnityEngine.Object.FindObjectOfType<StoreMenu>().selectedColor) ? "*" : "")
+	static string Ball(StoreMenu store, Button button, int i) => "ball" + i + (button.image.color.Equals(store.selectedColor) ? "*" : "")
 		+ (button.GetComponent<StoreItem>().lockOverlay.activeInHierarchy ? "(locked)" : "");
 }
