@@ -22,12 +22,17 @@ namespace UnityEngine
 		}
 
 		/// <summary>p.x and p.y from 0 to 1 across the view, p.z the depth in front of the camera.</summary>
-		public Vector3 ViewportToWorldPoint(Vector3 p) => transform.position + transform.rotation * new Vector3((2 * p.x - 1) * Half().x * p.z, (2 * p.y - 1) * Half().y * p.z, p.z);
+		public Vector3 ViewportToWorldPoint(Vector3 p)
+		{
+			Vector2 half = Half();
+			return transform.position + transform.rotation * new Vector3((2 * p.x - 1) * half.x * p.z, (2 * p.y - 1) * half.y * p.z, p.z);
+		}
 
 		internal Vector3 WorldToViewportPoint(Vector3 p)
 		{
+			Vector2 half = Half();
 			Vector3 v = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			return new Vector3((v.x / v.z / Half().x + 1) / 2, (v.y / v.z / Half().y + 1) / 2, v.z);
+			return new Vector3((v.x / v.z / half.x + 1) / 2, (v.y / v.z / half.y + 1) / 2, v.z);
 		}
 	}
 
