@@ -38,7 +38,9 @@ public static class Program
 		CameraFollow follow = camera.gameObject.AddComponent<CameraFollow>();
 		follow.distance = 4f;
 		follow.height = 1.5f;
-		camera.gameObject.AddComponent<FixCameraWidth>();
+		FixCameraWidth fit = camera.gameObject.AddComponent<FixCameraWidth>();
+		fit.targetWidth = Screen.width;
+		fit.targetHeight = Screen.height;
 
 		GameController game = Make<GameController>("Game", null);
 		game.gameObject.AddComponent<ShowAdmob>();

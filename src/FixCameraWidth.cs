@@ -6,8 +6,8 @@ public class FixCameraWidth : MonoBehaviour {
 	public float targetHeight = 480.0f;
 
 	void Awake () {
-		// Example: 60° on 1920x1080 becomes 60/800*480/1920*1080 = 20.25°.
-		float fov = GetComponent<Camera>().fieldOfView/targetWidth*targetHeight;
+		// Example: 60° on 1920x1080 becomes 60/480*800/1920*1080 = 56.25°.
+		float fov = GetComponent<Camera>().fieldOfView/targetHeight*targetWidth;
 
 		GetComponent<Camera>().fieldOfView =  fov / Screen.width * Screen.height;
 
