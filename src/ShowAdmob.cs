@@ -20,14 +20,18 @@ public class ShowAdmob : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy () {
+		AndroidAdMobController.Instance.OnInterstitialLoaded -= OnInterstisialsLoaded;
+	}
+	
 	private void OnInterstisialsLoaded() {
 		isInterstitialReady = true;
 	}
 	
 	public void Show () {
-		// Nothing here resets the flag after showing, so later calls reuse the first load.
 		if(isInterstitialReady){
 			AndroidAdMobController.Instance.ShowInterstitialAd();
+			isInterstitialReady = false;
 		}
 	}
 	
