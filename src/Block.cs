@@ -56,16 +56,16 @@ public class Block : MonoBehaviour {
 	/// children and then follow the rotation.
 	/// </summary>
 	public void CalculateBounds(){
-		Vector3 pv = GetComponent<Collider> ().bounds.size / 2f;
+		Vector3 halfSize = GetComponent<Collider> ().bounds.size / 2f;
 		// Depth is zeroed, so all four markers sit at the block's centre z.
-		pv.z = 0.0f;
-		leftBottomBound.transform.position = transform.position - pv;
-		rightUpperBound.transform.position = transform.position + pv;
+		halfSize.z = 0.0f;
+		leftBottomBound.transform.position = transform.position - halfSize;
+		rightUpperBound.transform.position = transform.position + halfSize;
 
 		// Flipping y turns the bottom-left/upper-right offsets into upper-left/bottom-right.
-		pv.y = -pv.y;
-		leftUpperBound.transform.position = transform.position - pv;
-		rightBottomBound.transform.position = transform.position + pv;
+		halfSize.y = -halfSize.y;
+		leftUpperBound.transform.position = transform.position - halfSize;
+		rightBottomBound.transform.position = transform.position + halfSize;
 
 	}
 

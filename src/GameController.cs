@@ -289,16 +289,16 @@ public class GameController : MonoBehaviour {
 			blocks[i].SetBoundsParent();
 			blocks[i].CalculateBounds();
 
-			Transform glowTranform= GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
-			glowTranform.position=blocks[i].transform.position;
+			Transform glowTransform= GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
+			glowTransform.position=blocks[i].transform.position;
 			// The glow cube is slightly larger in y and z, so its faces lie just outside the
 			// block's. Its collider is removed, so only the block collides.
-			glowTranform.localScale=blocks[i].transform.localScale+new Vector3(0f,0.01f,0.01f);
-			glowTranform.GetComponent<Renderer>().material=glowMaterial;
-			Destroy(glowTranform.GetComponent<Collider>());
-			glowTranform.parent=blocks[i].transform;
-			glowTranform.gameObject.SetActive(false);
-			blocks[i].glowBlock=glowTranform.gameObject;
+			glowTransform.localScale=blocks[i].transform.localScale+new Vector3(0f,0.01f,0.01f);
+			glowTransform.GetComponent<Renderer>().material=glowMaterial;
+			Destroy(glowTransform.GetComponent<Collider>());
+			glowTransform.parent=blocks[i].transform;
+			glowTransform.gameObject.SetActive(false);
+			blocks[i].glowBlock=glowTransform.gameObject;
 
 			blocks[i].gameObject.SetActive(false);
 		}
