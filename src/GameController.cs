@@ -450,7 +450,7 @@ public class GameController : MonoBehaviour {
 	public void UpdatePath(){
 
 		for (int i=0;i<blocks.Length;i++) {
-			if (blocks[i].gameObject.activeInHierarchy && blocks[i].GetComponent<Block>().isActivated && !blocks[i].GetComponent<Renderer>().isVisible){
+			if (blocks[i].gameObject.activeInHierarchy && blocks[i].isActivated && !blocks[i].GetComponent<Renderer>().isVisible){
 				DisableBlock(blocks[i]);
 			}
 		}
@@ -501,7 +501,7 @@ public class GameController : MonoBehaviour {
 		FindObjectOfType<CameraFollow>().target = null;
 
 		gameOverPanel.gameObject.SetActive (true);
-		gameOverPanel.GetComponent<RectTransform> ().localScale = Vector3.zero;
+		gameOverPanel.localScale = Vector3.zero;
 
 		LeanTween.scale(gameOverPanel,Vector3.one,0.5f).setEase(LeanTweenType.easeInSine);
 		mainLight.GetComponent<Animation> ().Play ("hide_light");

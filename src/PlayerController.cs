@@ -14,7 +14,7 @@ public class PlayerController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		gameController = FindObjectOfType(typeof(GameController)) as GameController;
+		gameController = FindObjectOfType<GameController>();
 		targetRotation = transform.rotation;
 	}
 	

@@ -8,7 +8,7 @@ public class PlayerLight : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		gameController = FindObjectOfType(typeof(GameController)) as GameController;
+		gameController = FindObjectOfType<GameController>();
 	}
 	
 	// Update is called once per frame
@@ -25,8 +25,8 @@ public class PlayerLight : MonoBehaviour {
 			// Only blocks not yet activated count. A matching block glows and scores, and a
 			// flat block resets the pitch instead of raising it. A non-matching one ends the game.
 			if(block.colorID == colorID && !block.isActivated){
-				block.GetComponent<Block>().SetGlowEnabled(true);
-				if(block.GetComponent<Block>().direction == Block.Direction.Linear){
+				block.SetGlowEnabled(true);
+				if(block.direction == Block.Direction.Linear){
 					gameController.ResetPitch();
 				} else {
 					gameController.IncreasePitch();
@@ -36,7 +36,7 @@ public class PlayerLight : MonoBehaviour {
 				gameController.AddScore();
 			} else if(block.colorID != colorID && !block.isActivated){
 				Debug.Log("Game Over");
-				gameController.ExplodeLight(GetComponent<PlayerLight>());
+				gameController.ExplodeLight(this);
 				gameController.OnGameOver(true);
 			}
 		}

@@ -37,7 +37,6 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() => PlayerLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 		public static T FindObjectOfType<T>() => FindObjectsOfType<T>().FirstOrDefault();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType);
 	}
 
 	public enum PrimitiveType { Sphere, Cube }
