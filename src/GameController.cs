@@ -250,8 +250,8 @@ public class GameController : MonoBehaviour {
 
 	public void HideMainMenu(){
 		mainPanel.GetComponent<CanvasGroup>().blocksRaycasts = false;
-		float gameNameHiddenY = new Vector2(0, canvas.sizeDelta.y*0.5f + yShift).y;
-		float bottomPanelHiddenY = new Vector2 (0f,-canvas.sizeDelta.y*0.5f - yShift).y;
+		float gameNameHiddenY = canvas.sizeDelta.y*0.5f + yShift;
+		float bottomPanelHiddenY = -canvas.sizeDelta.y*0.5f - yShift;
 		LeanTween.moveY (gameNameText.rectTransform, gameNameHiddenY, time).setEase (LeanTweenType.easeInSine);
 		LeanTween.moveY (bottomPanel, bottomPanelHiddenY, time).setEase (LeanTweenType.easeInSine);
 	}
@@ -594,8 +594,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	private Vector3 getRightBottomCorner(Transform block){
-		Vector3 pos=new Vector3 (block.GetComponent<Collider> ().bounds.max.x, block.GetComponent<Collider> ().bounds.min.y, block.GetComponent<Collider> ().bounds.min.z);
-		return pos;
+		return new Vector3 (block.GetComponent<Collider> ().bounds.max.x, block.GetComponent<Collider> ().bounds.min.y, block.GetComponent<Collider> ().bounds.min.z);
 	}
 	
 	private Vector3 getRightUpperCorner(Transform block, bool rotated){
@@ -603,11 +602,7 @@ public class GameController : MonoBehaviour {
 	}
 	
 	private Vector3 getLeftBottomCorner(Transform block){
-
-		Vector3 bottomLeftCorner=block.position - block.GetComponent<Renderer> ().bounds.size/2f;
-
-
-		return bottomLeftCorner;
+		return block.position - block.GetComponent<Renderer> ().bounds.size/2f;
 	}
 
 	private Vector3 getLeftUpperCorner(Transform block){
