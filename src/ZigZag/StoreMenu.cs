@@ -106,8 +106,8 @@ namespace ZigZag
 		{
 			// find prior and color
 			var priorSelectedBall = PlayerPrefs.GetInt ("ball", 0);
-			// The stored choice is read before line 102 overwrites it, so the old highlight can be
-			// cleared. The ids must stay within ballButtons, or indexing throws.
+			// The stored choice is read before the SetInt below overwrites it, so the old highlight
+			// can be cleared. The ids must stay within ballButtons, or indexing throws.
 			ballButtons [priorSelectedBall].image.color = defaultColor;
 			ballButtons [id].image.color = selectedColor;
 
